@@ -1,7 +1,10 @@
 using System;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using MIVELIX.DLL.DB;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // Several tests change shared statics (DataAbstr.obj, Constant, DBHelper.db): run them one at a time.
@@ -39,5 +42,13 @@ namespace MIVELIX.DLL.Tests
                 throw ex.InnerException;
             }
         }
+
+        public static JObject Json(string reply) => JObject.Parse(reply);
+
+        /// <summary>
+        /// The newest row that the MES stand-in stored for an upload (tests run one at a time).
+        /// </summary>
+        public static DataRow LastUpload() =>
+            DBHelper.GetInstance().ExecuteQuery("SELECT proc, sfc, resource_id, operation, data, args::text AS args FROM mes_upload ORDER BY id DESC LIMIT 1").Rows[0];
     }
 }

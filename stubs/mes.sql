@@ -26,7 +26,7 @@ INSERT INTO mes_standard VALUES ('08_FR', 'TECH-01', 'PRESSURE', 'burst pressure
     ('08_OCV1', 'TECH-01', 'VOLTAGE', 'open circuit voltage (V)', '3.30', '3.40', '3.20'),
     ('PACK_XLBHJ', 'TECH-P1', 'WELD', 'weld resistance (mOhm)', '0.10', '0.20', '0.05');
 INSERT INTO mes_sfc SELECT 'CELL' || lpad(n::text, 9, '0'), 'SO-2401', CASE WHEN n % 2 = 0 THEN 'B' ELSE 'A' END,
-    'L' || (2400 + (n - 1) / 5) FROM generate_series(1, 20) n;
+    'L' || (2400 + (n - 1) / 5) FROM generate_series(1, 24) n;
 INSERT INTO mes_sfc VALUES ('PACK000000001', 'SO-PACK-01', NULL, NULL), ('PCB0000000001', 'SO-PACK-01', NULL, NULL);
 INSERT INTO mes_batch VALUES ('B2401', 'SO-2401', 'ANODE-01', 500);
 

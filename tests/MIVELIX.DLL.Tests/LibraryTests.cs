@@ -33,16 +33,30 @@ namespace MIVELIX.DLL.Tests
         #region DataAbstr
 
         [Fact]
-        public void StationUploadsAreStored()
+        public void SetFZCCDDataIsStored()
         {
-            DataAbstr station = DataAbstr.GetInstance();
-            Assert.Equal("OK", (string)Json(station.SetFZCCDData("CELL000000018", 1, "{\"fz\":1}"))["result"]);
+            Assert.Equal("OK", (string)Json(DataAbstr.GetInstance().SetFZCCDData("CELL000000018", 1, "{\"fz\":1}"))["result"]);
             Assert.Equal(new object[] { "P_API_FZCCD_UPLOAD", "CELL000000018" }, LastUpload().ItemArray.Take(2));
-            Assert.Equal("OK", (string)Json(station.SetZKFKData("CELL000000019", 0, "{\"zk\":1}"))["result"]);
+        }
+
+        [Fact]
+        public void SetZKFKDataIsStored()
+        {
+            Assert.Equal("OK", (string)Json(DataAbstr.GetInstance().SetZKFKData("CELL000000019", 0, "{\"zk\":1}"))["result"]);
             Assert.Equal(new object[] { "P_API_ZKFK_UPLOAD", "CELL000000019" }, LastUpload().ItemArray.Take(2));
-            Assert.Equal("OK", (string)Json(station.SetZYData("CELL000000020", 1, "{\"zy\":1}"))["result"]);
+        }
+
+        [Fact]
+        public void SetZYDataIsStored()
+        {
+            Assert.Equal("OK", (string)Json(DataAbstr.GetInstance().SetZYData("CELL000000020", 1, "{\"zy\":1}"))["result"]);
             Assert.Equal(new object[] { "P_API_ZY_UPLOAD", "CELL000000020" }, LastUpload().ItemArray.Take(2));
-            Assert.Equal("OK", (string)Json(station.SetJYHCData("CELL000000021", 1, "{\"jy\":1}"))["result"]);
+        }
+
+        [Fact]
+        public void SetJYHCDataIsStored()
+        {
+            Assert.Equal("OK", (string)Json(DataAbstr.GetInstance().SetJYHCData("CELL000000021", 1, "{\"jy\":1}"))["result"]);
             Assert.Equal(new object[] { "P_API_JYHC_UPLOAD", "CELL000000021", "RES_FR_01", "08_FR", "{\"jy\":1}", "{\"type\": 1}" }, LastUpload().ItemArray);
         }
 

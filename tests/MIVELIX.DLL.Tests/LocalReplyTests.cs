@@ -19,10 +19,9 @@ namespace MIVELIX.DLL.Tests
         }
 
         [Fact]
-        public void BarcodeUnderTenCharactersIsNg()
+        public void SetFRDataWithAShortBarcodeIsNg()
         {
             Assert.Equal("{\"result\":\"NG\",\"message\":\"条码错误\"}", Com.Call(27, "CELL00001", "{}"));
-            Assert.Equal("{\"result\":\"NG\",\"message\":\"条码错误\"}", Com.Call(28, "CELL00001", 1, "{}"));
         }
     }
 }

@@ -207,7 +207,7 @@ namespace MIVELIX.DLL.Tests
         }
 
         [Fact]
-        public void UploadFilePutsTheFileUnderTheDayFolder()
+        public async Task UploadFilePutsTheFileUnderTheDayFolder()
         {
             byte[] content = { 1, 2, 3, 250 };
             File.WriteAllBytes("upload.bin", content);
@@ -230,10 +230,10 @@ namespace MIVELIX.DLL.Tests
             {
                 string target = FileUtil.UploadFile("upload.bin", String.Format("http://127.0.0.1:{0}/files", port));
                 Assert.Matches(String.Format(@"^http://127\.0\.0\.1:{0}/files/{1:yyyy-MM}/{1:dd}/\d\d\.\d\d\.\d\d\.\d\d\d_upload\.bin$", port, DateTime.Now), target);
-                Assert.True(received.Wait(10000));
-                Assert.Equal("PUT", received.Result.Item1);
-                Assert.Equal(new Uri(target).AbsolutePath, received.Result.Item2);
-                Assert.Equal(content, received.Result.Item3);
+                var put = await received;
+                Assert.Equal("PUT", put.Item1);
+                Assert.Equal(new Uri(target).AbsolutePath, put.Item2);
+                Assert.Equal(content, put.Item3);
             }
             finally
             {

@@ -7,7 +7,8 @@ using MIVELIX.DLL.DB;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// Several tests change shared statics (DataAbstr.obj, Constant, DBHelper.db): run them one at a time.
+// Some tests change shared statics (DataAbstr.obj, Constant) and others read back the newest upload:
+// run them one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace MIVELIX.DLL.Tests

@@ -98,11 +98,10 @@ namespace Oracle.ManagedDataAccess.Client
 
         public override int ExecuteNonQuery()
         {
-            if (CommandType != CommandType.StoredProcedure) return ToNpgsql().ExecuteNonQuery();
+            if (CommandType != CommandType.StoredProcedure) return ToNpgsql(CommandText).ExecuteNonQuery();
 
             var inputs = parameters.Items.Where(p => p.Direction == ParameterDirection.Input).ToList();
-            var call = new NpgsqlCommand(String.Format("SELECT * FROM {0}({1})", CommandText,
-                String.Join(", ", inputs.Select((p, i) => "$" + (i + 1)))), Connection.Npgsql, Transaction?.Npgsql);
+            var call = ToNpgsql(String.Format("SELECT * FROM {0}({1})", CommandText, String.Join(", ", inputs.Select((p, i) => "$" + (i + 1)))));
             foreach (var p in inputs)
             {
                 call.Parameters.Add(new NpgsqlParameter
@@ -123,9 +122,9 @@ namespace Oracle.ManagedDataAccess.Client
             return -1;
         }
 
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ToNpgsql().ExecuteReader(behavior);
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ToNpgsql(CommandText).ExecuteReader(behavior);
 
-        private NpgsqlCommand ToNpgsql() => new NpgsqlCommand(CommandText, Connection.Npgsql, Transaction?.Npgsql);
+        private NpgsqlCommand ToNpgsql(string sql) => new NpgsqlCommand(sql, Connection.Npgsql, Transaction?.Npgsql);
 
         public override object ExecuteScalar() => throw new NotSupportedException();
         public override void Cancel() => throw new NotSupportedException();

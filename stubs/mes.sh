@@ -22,9 +22,13 @@ psql "-c \"CREATE ROLE $user LOGIN PASSWORD '$password'\" -c 'CREATE DATABASE $d
 PGPASSWORD=$password command psql -q -v ON_ERROR_STOP=1 -h "$host" -p "$port" -U "$user" -d "$database" -f "$here/mes.sql" > /dev/null
 
 ftproot=/tmp/mes-ftp
-pkill -f "pyftpdlib.*-p $ftp_port " || true
+ftppid=/tmp/mes-ftp.pid
+if [ -f "$ftppid" ] && old=$(cat "$ftppid") && kill "$old" 2> /dev/null; then
+    for _ in $(seq 50); do kill -0 "$old" 2> /dev/null || break; sleep 0.1; done
+fi
 mkdir -p "$ftproot"
 setsid /usr/bin/python3 -m pyftpdlib -i "$ftp_host" -p "$ftp_port" -u "$ftp_user" -P "$ftp_password" -d "$ftproot" -w \
     > /tmp/mes-ftp.log 2>&1 < /dev/null &
+echo $! > "$ftppid"
 for _ in $(seq 50); do (exec 3<> "/dev/tcp/$ftp_host/$ftp_port") 2> /dev/null && break; sleep 0.1; done
 echo "MES stand-in: PostgreSQL $host:$port/$database, FTP $ftp_host:$ftp_port"

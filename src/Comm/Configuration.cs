@@ -36,7 +36,6 @@ namespace MIVELIX.DLL.Comm
                     while ((textStr = aReader.ReadLine()) != null)
                     { Arr.Add(textStr); }
                 }
-                catch { }
                 finally
                 { if (aReader != null) aReader.Close(); }
 
@@ -84,7 +83,6 @@ namespace MIVELIX.DLL.Comm
                     while ((textStr = aReader.ReadLine()) != null)
                     { Arr.Add(textStr); }
                 }
-                catch { }
                 finally
                 { if (aReader != null) aReader.Close(); }
 
@@ -139,7 +137,6 @@ namespace MIVELIX.DLL.Comm
                 aStream.Seek(0, SeekOrigin.Begin);
                 aStream.SetLength(0);
             }
-            catch { }
             finally
             {
                 if (aStream != null)
@@ -157,7 +154,6 @@ namespace MIVELIX.DLL.Comm
                 // newline.
                 aWriter.WriteLine(strText);
             }
-            catch { }
             finally
             {
                 if (aWriter != null)

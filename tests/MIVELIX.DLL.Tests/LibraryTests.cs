@@ -178,6 +178,14 @@ namespace MIVELIX.DLL.Tests
             Assert.Equal("二号线", Configuration.ReadString(path, "remark"));
             Assert.Equal("", Configuration.ReadString(path, "sit"));
             Assert.Equal("", Configuration.ReadString(path + ".missing", "site"));
+            // A file that can't be read is neither rewritten nor read as empty: the caller is told.
+            string[] before = File.ReadAllLines(path, Gb2312);
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Write))
+            {
+                Assert.Throws<IOException>(() => Configuration.WriteString(path, "site", "3000"));
+                Assert.Throws<IOException>(() => Configuration.ReadString(path, "site"));
+            }
+            Assert.Equal(before, File.ReadAllLines(path, Gb2312));
             File.Delete(path);
         }
 

@@ -90,8 +90,9 @@ namespace MIVELIX.DLL.DB
                 if (transaction != null) transaction.Rollback();
                 FileUtil.WriteLog(tmp, "sql");
                 // Returning from catch still runs the finally block, so the connection is closed
-                // on failure too.
-                return index;
+                // on failure too. A failure before the first statement (BeginTransaction) reports
+                // statement 0, since -1 means success.
+                return Math.Max(index, 0);
             }
             finally
             {
@@ -138,8 +139,9 @@ namespace MIVELIX.DLL.DB
                 if (transaction != null) transaction.Rollback();
                 FileUtil.WriteLog(tmp, "sql");
                 // The caller's connection stays open here, so the caller must close it after a
-                // failure as well.
-                return index;
+                // failure as well. A closed connection fails before the first statement: that is
+                // statement 0, since -1 means success.
+                return Math.Max(index, 0);
             }
 
             if (index == sqls.Length - 1)

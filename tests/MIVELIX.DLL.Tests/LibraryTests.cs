@@ -126,6 +126,8 @@ namespace MIVELIX.DLL.Tests
             {
                 db.CloseConnection(con);
             }
+            // A closed connection cannot begin the transaction: nothing ran, so it is not success.
+            Assert.Equal(0, db.ExecuteUpdate(con, new[] { "INSERT INTO helper_note DEFAULT VALUES" }));
         }
 
         [Fact]

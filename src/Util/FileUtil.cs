@@ -80,6 +80,7 @@ namespace MIVELIX.DLL.Util
             BinaryReader r = new BinaryReader(fs);
             //二进制方式读取文件内容
             byte[] postArray = r.ReadBytes((int)fs.Length);
+            fs.Dispose();
             Stream postStream = webClient.OpenWrite(toFilePath, "PUT");
             try
             {
@@ -93,7 +94,7 @@ namespace MIVELIX.DLL.Util
             {
                 // Closing the stream is what completes the PUT request.
                 postStream.Close();
-                fs.Dispose();
+                webClient.Dispose();
             }
 
             // This returns the target path built here, not anything reported by the server.
@@ -135,7 +136,7 @@ namespace MIVELIX.DLL.Util
                     ftpWebRequest.Method = WebRequestMethods.Ftp.MakeDirectory;//文件夹不存在则创建文件夹
                     // Errors are swallowed, so a folder that already exists does not stop the
                     // loop.
-                    ftpWebRequest.GetResponse();
+                    ftpWebRequest.GetResponse().Close();
                 }
                 catch { }
             }
@@ -210,7 +211,7 @@ namespace MIVELIX.DLL.Util
             //重命名文件
             try
             {
-                fileFtp.GetResponse();
+                fileFtp.GetResponse().Close();
             }
             catch (Exception)
             {
@@ -220,7 +221,7 @@ namespace MIVELIX.DLL.Util
                 fileFtp.Method = WebRequestMethods.Ftp.DeleteFile;
 
                 //删除文件
-                fileFtp.GetResponse();
+                fileFtp.GetResponse().Close();
 
                 throw new Exception("FTP操作异常：命名失败...");
             }

@@ -31,7 +31,7 @@ namespace MIVELIX.DLL.DB
                 {
                     db = new OraHelper();
                 }
-                else throw new Exception("100. 系统配置文件错误，请联系管理员！");
+                else throw new Exception(Comm.Constant.SQL_ERR_0);
             }
             return db;
         }

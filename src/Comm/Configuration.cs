@@ -13,7 +13,7 @@ namespace MIVELIX.DLL.Comm
         /// <summary>
         /// Counts ReadString calls for the whole process; ReadString does not otherwise use it.
         /// </summary>
-        public static int timer = 0;
+        public static int readCount = 0;
         #region 读取.ini文件 MIVELIX.DLL.Comm.Configuration.ReadString("配置文件路径", "Key值")
         /// <summary>
         /// 读取配置文件Key值
@@ -21,7 +21,7 @@ namespace MIVELIX.DLL.Comm
         public static string ReadString(string path, string keystr)
         {
             // ReadString is not synchronised, so increments from parallel threads can be lost.
-            timer++;
+            readCount++;
             string returnValue = "";
 
             // A missing file or absent key yields an empty string, never null.

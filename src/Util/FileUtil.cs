@@ -158,11 +158,11 @@ namespace MIVELIX.DLL.Util
             //Ftp://IP+账号+密码
             string ftpServer = EncryptUtil.Base64Decrypt(Constant.FTP_URL);
 
-            string[] filePathAndName = ftpServer.Replace("http://", "").Split('/');
+            string[] hostUserPassword = ftpServer.Replace("http://", "").Split('/');
 
-            string host = filePathAndName[0];
-            string username = filePathAndName[1];
-            string password = filePathAndName[2];
+            string host = hostUserPassword[0];
+            string username = hostUserPassword[1];
+            string password = hostUserPassword[2];
 
             //文件夹如果不存在则创建
             MakeDir(dir, host, username, password);
